@@ -17,16 +17,7 @@ namespace FTP_Client.CollabServiceReference {
     
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
     [global::System.Runtime.Serialization.DataContractAttribute()]
-    public partial class FileDataNew {
-        
-        [global::System.Runtime.Serialization.DataMemberAttribute()]
-        public string guqi { get; set; }
-        
-        [global::System.Runtime.Serialization.DataMemberAttribute()]
-        public string FileName { get; set; }
-        
-        [global::System.Runtime.Serialization.DataMemberAttribute()]
-        public byte[] FileContent { get; set; }
+    public partial class FileDataNew : global::FTP_Client.CollabServiceReference.FileData {
         
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public long Offset { get; set; }
