@@ -49,8 +49,9 @@ namespace FTP_Client
                 request.Properties.Add(HttpRequestMessageProperty.Name, httpRequest);
             }
 
-            // The handler is added on every request and never removed, so the process-wide
-            // delegate list grows by one per call.
+            // Removed before it is added, so the process-wide delegate list holds it once however
+            // many requests are sent.
+            ServicePointManager.ServerCertificateValidationCallback -= new RemoteCertificateValidationCallback(ValidateRemoteCertificate);
             ServicePointManager.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback(ValidateRemoteCertificate);
 
             return null;

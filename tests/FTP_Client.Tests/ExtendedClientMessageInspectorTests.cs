@@ -1,3 +1,4 @@
+using System.Net;
 using System.ServiceModel.Channels;
 using Xunit;
 
@@ -20,6 +21,19 @@ namespace FTP_Client.Tests
             new ExtendedClientMessageInspector("Bearer session").BeforeSendRequest(ref request, null);
 
             Assert.Equal(expected, http.Headers["Authorization"]);
+        }
+
+        [Fact]
+        public void RepeatedRequestsLeaveTheCertificateCallbackRegisteredOnce()
+        {
+            ExtendedClientMessageInspector inspector = new ExtendedClientMessageInspector("Bearer session");
+            for (int i = 0; i < 2; i++)
+            {
+                Message request = Message.CreateMessage(MessageVersion.Soap11, "action");
+                inspector.BeforeSendRequest(ref request, null);
+            }
+
+            Assert.Single(ServicePointManager.ServerCertificateValidationCallback.GetInvocationList());
         }
     }
 }
