@@ -66,8 +66,8 @@ namespace FTP_Client
 
                 string content = string.Empty;
 
-                Stream requestStream = oWReq.GetRequestStream();
-                requestStream.Write(postData, 0, postData.Length);
+                using (Stream requestStream = oWReq.GetRequestStream())
+                    requestStream.Write(postData, 0, postData.Length);
 
                 objResponse = (HttpWebResponse)oWReq.GetResponse();
                 string strToken = "";
@@ -97,7 +97,7 @@ namespace FTP_Client
 
         /// <summary>
         /// Joins pairs as key=value&amp;key=value in dictionary enumeration order; values are
-        /// appended without URL encoding.
+        /// URL-encoded.
         /// </summary>
         private static byte[] CreateHttpRequestData(Dictionary<string, string> dic)
         {
@@ -108,7 +108,7 @@ namespace FTP_Client
                 {
                     val.Append(s);
                     val.Append('=');
-                    val.Append(dic[s]);
+                    val.Append(HttpUtility.UrlEncode(dic[s]));
                     val.Append('&');
                 }
                 // Drops the trailing '&'; an empty dictionary makes Length zero and Remove(-1, 1)
