@@ -21,8 +21,8 @@ namespace FTP_Client
             public string Token { get; set; }
         }
 
-        private static string authURL = Properties.Settings.Default.AuthURL.ToString();
-        private static string sentryInfo = Properties.Settings.Default.SentryInfo.ToString();
+        private static string authURL = Properties.Settings.Default.AuthURL;
+        private static string sentryInfo = Properties.Settings.Default.SentryInfo;
 
         /// <summary>
         /// Returns the bearer header value ("Bearer " + token) on success with smMSG "SUCCESS"; ""
@@ -63,8 +63,6 @@ namespace FTP_Client
                 // Redirects are not followed, so a redirecting token endpoint surfaces as an error
                 // rather than a silent resend of the credentials.
                 oWReq.AllowAutoRedirect = false;
-
-                string content = string.Empty;
 
                 using (Stream requestStream = oWReq.GetRequestStream())
                     requestStream.Write(postData, 0, postData.Length);
@@ -132,8 +130,7 @@ namespace FTP_Client
             X509Chain chain,
             SslPolicyErrors policyErrors)
         {
-            bool isOk = policyErrors == SslPolicyErrors.None;
-            return isOk;
+            return policyErrors == SslPolicyErrors.None;
         }
     }
 }
