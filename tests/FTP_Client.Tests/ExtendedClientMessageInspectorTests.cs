@@ -4,7 +4,7 @@ using Xunit;
 
 namespace FTP_Client.Tests
 {
-    // The jobs' own calls carry no HTTP property, so JobTests cover the branch that creates one.
+    // The commands' own calls carry no HTTP property, so CommandTests cover the branch that creates one.
     public class ExtendedClientMessageInspectorTests
     {
         [Theory]

@@ -15,8 +15,8 @@ namespace FTP_Client.Tests
 
         public StubFixture()
         {
-            stub = Process.Start(new ProcessStartInfo("mono", JobTests.Quote("CollabStub.exe", Storage, "ftp-client", "stub-secret"))
-                { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = JobTests.Here });
+            stub = Process.Start(new ProcessStartInfo("mono", CommandTests.Quote("CollabStub.exe", Storage, "ftp-client", "stub-secret"))
+                { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = CommandTests.Here });
             stub.StandardOutput.ReadLine();
         }
 
@@ -28,12 +28,12 @@ namespace FTP_Client.Tests
         }
     }
 
-    public class JobTests : IClassFixture<StubFixture>
+    public class CommandTests : IClassFixture<StubFixture>
     {
         public static readonly string Here = AppDomain.CurrentDomain.BaseDirectory;
         private readonly string storage;
 
-        public JobTests(StubFixture stub)
+        public CommandTests(StubFixture stub)
         {
             storage = stub.Storage;
         }
@@ -119,9 +119,10 @@ namespace FTP_Client.Tests
             File.Copy(Path.Combine(Here, "FTP_Client.exe"), exe, true);
             string config = File.ReadAllText(Path.Combine(Here, "FTP_Client.exe.config"));
             File.WriteAllText(exe + ".config", Regex.Replace(config, "(name=\"" + setting + "\"[^>]*>\\s*<value>)[^<]*", "${1}" + value));
+            int created = Directory.GetFiles(storage, "test-*").Length;
 
             Assert.Equal(new[] { expected }, Run(1, exe, "test"));
-            Assert.Empty(Directory.GetFiles(storage, "test-*"));
+            Assert.Equal(created, Directory.GetFiles(storage, "test-*").Length);
         }
 
         [Fact]
